@@ -1,4 +1,4 @@
-using DineroElectronicoAPI.BackEndBioCore;
+using BackEndBioCore;
 using System;
 using System.Collections;
 using System.Collections.Generic;

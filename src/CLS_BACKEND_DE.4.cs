@@ -6,8 +6,7 @@ using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using System.Web;
 using System.Web.Http;
-using backEndBioCore;
-using backBioCore;
+using BackEndBioCore;
 using System.Security.Cryptography;
 using System.Data.SqlClient;
 

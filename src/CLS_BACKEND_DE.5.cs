@@ -16,8 +16,6 @@ namespace DineroElectronicoAPI
         /// </summary>
         private CLS_BackEndMinetra backEnd = new CLS_BackEndMinetra();
 
-        public string UsrApi { get; set; }
-
         public async Task<string> CarCreAply(string tarjeta, string numRef, string centro, string importe, bool CAOCR)
         {
             try

@@ -5,8 +5,6 @@ namespace DineroElectronicoAPI
 {
     public partial class CLS_BACKEND_DE
     {
-        CLS_BackEndMinetra backEnd;
-
         public string UriApi { get; set; }
         public int IdProject { get; set; }
         public string UsrApi { get; set; }
