@@ -28,19 +28,25 @@ namespace BackEndCore
         /// <summary>The filter is a SQL condition on the books table; null when no book matches.</summary>
         public Task<List<Hashtable>> GetBooksAsync(string filter) => Task.FromResult(StandInDb.Query(Uri, "SELECT * FROM books WHERE " + filter, null));
 
-        /// <summary>The rows of the book's table, which is named as the book (des_bloq).</summary>
-        public Task<List<Hashtable>> GetBookRowsAsync(int cveBloq, string filter, string order)
+        /// <summary>
+        /// The rows of the book's table, which is named as the book (des_bloq). The library always
+        /// passes "", "" for the two strings, which are not read.
+        /// </summary>
+        public Task<List<Hashtable>> GetBookRowsAsync(int cveBloq, string notUsed1, string notUsed2)
         {
             var book = StandInDb.Query(Uri, "SELECT des_bloq FROM books WHERE cve_bloq = @id", new[] { StandInDb.Param("@id", cveBloq) });
             if (book == null) throw new ArgumentException("No existe el book " + cveBloq);
             return Task.FromResult(StandInDb.Query(Uri, "SELECT * FROM \"" + book[0]["des_bloq"] + "\"", null));
         }
 
-        /// <summary>Runs the report's stored SQL with the parameters bound by name; null when it yields no rows.</summary>
-        public Task<List<Hashtable>> ExecReportAsync(int id, List<Hashtable> parameters, bool useNames) =>
+        /// <summary>
+        /// Runs the report's stored SQL with the parameters bound by name; null when it yields no
+        /// rows. The library always passes true for the flag, which is not read.
+        /// </summary>
+        public Task<List<Hashtable>> ExecReportAsync(int id, List<Hashtable> parameters, bool notUsed) =>
             Task.FromResult(StandInDb.Query(Uri, ReportSql(id), parameters));
 
-        public Task<DataTable> ExecReportToDataTableAsync(int id, List<Hashtable> parameters, bool useNames) =>
+        public Task<DataTable> ExecReportToDataTableAsync(int id, List<Hashtable> parameters, bool notUsed) =>
             Task.FromResult(StandInDb.Run(Uri, ReportSql(id), parameters, reader =>
             {
                 var table = new DataTable();
