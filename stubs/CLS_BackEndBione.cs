@@ -20,13 +20,13 @@ namespace BackEndBioCore
 
         /// <summary>Stores the user; returns its new id.</summary>
         public Task<object> InRegisterPlatform(string clientKey, string user, string password, string email, string customField, string keyCompany) =>
-            Task.FromResult(StandInDb.Query(Uri, "INSERT INTO bio_usuarios (usuario, password, email, campo, empresa) VALUES (@u, @p, @e, @c, @k); SELECT last_insert_rowid() AS id",
-                new[] { StandInDb.Param("@u", user), StandInDb.Param("@p", password), StandInDb.Param("@e", email), StandInDb.Param("@c", customField), StandInDb.Param("@k", keyCompany) })[0]["id"]);
+            Insert("INSERT INTO bio_usuarios (usuario, password, email, campo, empresa) VALUES (@u, @p, @e, @c, @k)",
+                StandInDb.Param("@u", user), StandInDb.Param("@p", password), StandInDb.Param("@e", email), StandInDb.Param("@c", customField), StandInDb.Param("@k", keyCompany));
 
         /// <summary>Links the card numbered binCard to the user, with a balance of zero; returns the card's id.</summary>
         public Task<object> InCardPlatform(string clientKey, string idUser, string userCard, string binCard, string moyeCard, string keyCompany) =>
-            Task.FromResult(StandInDb.Query(Uri, "INSERT INTO bio_tarjetas (idUsuario, usuario, tarjeta, moye, empresa, saldo) VALUES (@i, @u, @t, @m, @k, 0); SELECT last_insert_rowid() AS id",
-                new[] { StandInDb.Param("@i", idUser), StandInDb.Param("@u", userCard), StandInDb.Param("@t", binCard), StandInDb.Param("@m", moyeCard), StandInDb.Param("@k", keyCompany) })[0]["id"]);
+            Insert("INSERT INTO bio_tarjetas (idUsuario, usuario, tarjeta, moye, empresa, saldo) VALUES (@i, @u, @t, @m, @k, 0)",
+                StandInDb.Param("@i", idUser), StandInDb.Param("@u", userCard), StandInDb.Param("@t", binCard), StandInDb.Param("@m", moyeCard), StandInDb.Param("@k", keyCompany));
 
         public Task<object> InCardBalance(string clientKey, string card)
         {
@@ -40,6 +40,10 @@ namespace BackEndBioCore
 
         /// <summary>Raises by amount the balance of the card whose number ends with card.</summary>
         public Task ReversePay(string clientKey, string card, string amount, string description) => Move(card, "+", amount);
+
+        /// <summary>Runs the insert; returns the new row's id.</summary>
+        Task<object> Insert(string sql, params System.Collections.Hashtable[] parameters) =>
+            Task.FromResult(StandInDb.Query(Uri, sql + "; SELECT last_insert_rowid() AS id", parameters)[0]["id"]);
 
         Task Move(string card, string sign, string amount)
         {
