@@ -3,8 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using BackEndBioCore;
-using System.Data.SqlClient;
-using System.Security.Cryptography;
 
 namespace DineroElectronicoAPI
 {

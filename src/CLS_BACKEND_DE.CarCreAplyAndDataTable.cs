@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections;
 using System.Collections.Generic;
 using BackEndCore;
-using BackEndBioCore;
 using System.Threading.Tasks;
 
 namespace DineroElectronicoAPI

@@ -1,14 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using System.Web;
-using System.Web.Http;
-using BackEndBioCore;
-using System.Security.Cryptography;
-using System.Data.SqlClient;
 
 namespace DineroElectronicoAPI
 {

@@ -1,4 +1,3 @@
-using BackEndBioCore;
 using System;
 using System.Collections;
 using System.Collections.Generic;
