@@ -29,14 +29,14 @@ namespace DineroElectronicoAPI
                 };
 
                 //3. Saldos y creditos.
-                var reportCarCreApply = await backEnd.GetReportsAsync(string.Format("nombre = 'API_CargosYCreditosAplicados'"));
+                var reportCarCreApply = await backEnd.GetReportsAsync("nombre = 'API_CargosYCreditosAplicados'");
 
                 if (reportCarCreApply == null)
                     throw new Exception("No existe reporte API_CargosYCreditosAplicados!");
 
                 // Takes the first report returned by the name filter and parses its "id" as an
                 // integer; an empty list or non-numeric id throws here.
-                int idCarCreApply = Convert.ToInt32((string)reportCarCreApply[0 /*Es el único que llega, no busca por nombre como el anterior*/]["id"].ToString()); //Id del reporte actual
+                int idCarCreApply = Convert.ToInt32(reportCarCreApply[0 /*Es el único que llega, no busca por nombre como el anterior*/]["id"].ToString()); //Id del reporte actual
 
 
                 var resultCarCreApply = await backEnd.ExecReportAsync(idCarCreApply, questionMovims, true);
@@ -54,7 +54,7 @@ namespace DineroElectronicoAPI
             {
                 // Rethrowing keeps only the message, so the original exception type and stack
                 // trace are lost to the caller.
-                throw new Exception($"{ex.Message}");
+                throw new Exception(ex.Message);
             }
 
         }
@@ -80,7 +80,7 @@ namespace DineroElectronicoAPI
             }
             catch (Exception ex)
             {
-                throw new Exception($"{ex.Message}");
+                throw new Exception(ex.Message);
             }
         }
     }

@@ -23,7 +23,7 @@ namespace DineroElectronicoAPI
                 if(reports == null){ throw new Exception("No existe reporte API_CargoyCredito!"); }
                 // The id arrives as a dynamic value and is parsed through its string form. A
                 // non-numeric id throws a FormatException.
-                string idR = reports[0]["id"].ToString();int idReport = Convert.ToInt32(idR);
+                int idReport = Convert.ToInt32(reports[0]["id"].ToString());
                 
                 dynamic books = await backEnd.GetBooksAsync("des_bloq = 'ConfiguracionDE'");
                 if(books == null){ throw new Exception("No existe el book ConfiguracionDE!"); }
@@ -40,7 +40,7 @@ namespace DineroElectronicoAPI
 
                 dynamic data;
 
-                if (CACR == true)
+                if (CACR)
                 {
                     List<Hashtable> L_datos = new List<Hashtable>() {
                     new Hashtable() {
@@ -53,7 +53,7 @@ namespace DineroElectronicoAPI
                         { "name", "@NUMREF" }, { "value", refer??"" }, { "type", "NUMERO" }, { "fields", null }
                     },
                     new Hashtable() {
-                        { "name", "@CARGO" }, { "value", string.Format("{0}", puntos) }, { "type", "NUMERO" }, { "fields", null }
+                        { "name", "@CARGO" }, { "value", puntos.ToString() }, { "type", "NUMERO" }, { "fields", null }
                     },
                     new Hashtable() {
                         { "name", "@CREDITO" }, { "value", "0" }, { "type", "NUMERO" }, { "fields", null }
@@ -82,7 +82,7 @@ namespace DineroElectronicoAPI
 
                         catch (Exception)
                         {
-                            throw new Exception(string.Format("Cargo fallido en BIONE"));
+                            throw new Exception("Cargo fallido en BIONE");
 
                         }
                     }
@@ -105,7 +105,7 @@ namespace DineroElectronicoAPI
                         { "name", "@CARGO" }, { "value", "0" }, { "type", "NUMERO" }, { "fields", null }
                     },
                     new Hashtable() {
-                        { "name", "@CREDITO" }, { "value", string.Format("{0}", puntos) }, { "type", "NUMERO" }, { "fields", null }
+                        { "name", "@CREDITO" }, { "value", puntos.ToString() }, { "type", "NUMERO" }, { "fields", null }
                     },
                     new Hashtable() {
                         { "name", "@USUARIO" }, { "value", usuario??"" }, { "type", "TEXTO" }, { "fields", null }
@@ -127,7 +127,7 @@ namespace DineroElectronicoAPI
 
                         catch (Exception)
                         {
-                            throw new Exception(string.Format("Credito de puntos fallido en BIONE"));
+                            throw new Exception("Credito de puntos fallido en BIONE");
 
                         }
                     }
@@ -136,7 +136,7 @@ namespace DineroElectronicoAPI
                 return data[0]["Column1"].ToString();
 
             }
-            catch (Exception e){ throw new Exception(string.Format("{0}", e.Message)); }
+            catch (Exception e){ throw new Exception(e.Message); }
         }
     }
 }

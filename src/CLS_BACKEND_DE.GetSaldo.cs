@@ -46,9 +46,7 @@ namespace DineroElectronicoAPI
                                 {
                                     try{
                                         CLS_BACKEND_BIONE backEndBio = new CLS_BACKEND_BIONE() { url = urlBio, clientKey = clientKey };
-                                        dynamic resBio = await backEndBio.GetSaldo(tarjeta);
-                                        string jsonBio = resBio.ToString();
-                                        saldo = jsonBio;
+                                        saldo = (await backEndBio.GetSaldo(tarjeta)).ToString();
 
                                     }catch(Exception){
                                         // Any BIONE failure is replaced by this message, so the
@@ -83,7 +81,7 @@ namespace DineroElectronicoAPI
             {
                 // Rewrapping keeps only the message; the inner exception and stack trace are
                 // dropped.
-                throw new Exception($@"{ex.Message}");
+                throw new Exception(ex.Message);
             }
         }
     }

@@ -32,7 +32,7 @@ namespace DineroElectronicoAPI
                     if (client == null) throw new Exception("La tarjeta no existe!");
                     if (Convert.ToInt32(data[0]["CLIENTID"].ToString()) < 0) return "No hay cliente registrado";
                     string razonSocial = data[0]["RAZONSOCIAL"].ToString();
-                    var book = await backEnd.GetBooksAsync($"des_bloq = 'ConfiguracionDE'");
+                    var book = await backEnd.GetBooksAsync("des_bloq = 'ConfiguracionDE'");
                     if (book == null) throw new Exception("No existe el book ConfiguracionDE!");
                     int Id = Convert.ToInt32(book[0]["cve_bloq"].ToString());
                     var rows = await backEnd.GetBookRowsAsync(Id, "", "");
