@@ -22,7 +22,7 @@ namespace DineroElectronicoAPI
                 await Login();
 
                 //ENVIO VALORES COMO PARAMETROS
-                List<Hashtable> questionMovims = new List<Hashtable>
+                List<Hashtable> parametros = new List<Hashtable>
                 {
                 new Hashtable{ { "name", "@NUMREF" }, { "value", numRef?? "" }, { "type", "TEXTO" }, { "fields", null } },
                 new Hashtable{ { "name", "@TARJETA" }, { "value", tarjeta?? "" }, { "type", "TEXTO" }, { "fields", null } },
@@ -39,7 +39,7 @@ namespace DineroElectronicoAPI
                 int idCarCreApply = Convert.ToInt32(reportCarCreApply[0 /*Es el único que llega, no busca por nombre como el anterior*/]["id"].ToString()); //Id del reporte actual
 
 
-                var resultCarCreApply = await backEnd.ExecReportAsync(idCarCreApply, questionMovims, true);
+                var resultCarCreApply = await backEnd.ExecReportAsync(idCarCreApply, parametros, true);
 
 
                 // Points are credited only when the report returns null, meaning no charge or
@@ -65,17 +65,17 @@ namespace DineroElectronicoAPI
             {
                 await Login();
 
-                List<Hashtable> questionMovims = new List<Hashtable>();
+                List<Hashtable> parametros = new List<Hashtable>();
 
-                Hashtable otemp = new Hashtable();
+                Hashtable parametroRfc = new Hashtable();
                 // The RFC is passed unchanged, with no null substitution and no "type" entry,
                 // unlike the parameters built in CarCreAply.
-                otemp.Add("name", "@RFC");
-                otemp.Add("value", RFCFac);
+                parametroRfc.Add("name", "@RFC");
+                parametroRfc.Add("value", RFCFac);
 
-                questionMovims.Add(otemp);
+                parametros.Add(parametroRfc);
 
-                return await backEnd.ExecReportToDataTableAsync(idreport, questionMovims, true);
+                return await backEnd.ExecReportToDataTableAsync(idreport, parametros, true);
 
             }
             catch (Exception ex)
