@@ -28,7 +28,7 @@ namespace DineroElectronicoAPI
                 new Hashtable{ { "name", "@TARJETA" }, { "value", tarjeta?? "" }, { "type", "TEXTO" }, { "fields", null } },
                 };
 
-                //3. Saldos y creditos.
+                //Saldos y creditos.
                 var reportCarCreApply = await backEnd.GetReportsAsync("nombre = 'API_CargosYCreditosAplicados'");
 
                 if (reportCarCreApply == null)
